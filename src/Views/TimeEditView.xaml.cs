@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Effects;
+using Caliburn.Micro;
+using TimeKeeper.Events;
+using TimeKeeper.Models;
+using TimeKeeper.ViewModels;
+
+namespace TimeKeeper.Views
+{
+    /// <summary>
+    /// Interaction logic for TimeEditView.xaml
+    /// </summary>
+    public partial class TimeEditView
+    {
+    }
+}
