@@ -15,6 +15,7 @@ using Action = System.Action;
 using Microsoft.Windows.Controls;
 using Microsoft.Windows.Controls.Primitives;
 using NHibernate.Cfg;
+using NHibernate.Tool.hbm2ddl;
 using TimeKeeper.Infrastructure;
 using TimeKeeper.ViewModels;
 using TimeKeeper.Validators;
@@ -34,7 +35,8 @@ namespace TimeKeeper
                 UpDownBase<double?>.ValueProperty, "Value", "ValueChanged"); 
             
             var nhibernateConfigBuilder = Fluently.Configure()
-                .ExposeConfiguration(x => x.SetInterceptor(new CustomInterceptor()))
+                // Creates the tables that data.sqlite does not have yet.
+                .ExposeConfiguration(x => new SchemaUpdate(x).Execute(false, true))
                 .Database(SQLiteConfiguration.Standard.UsingFile("data.sqlite"))
                 .Mappings(m => m.FluentMappings.AddFromAssembly(Assembly.GetExecutingAssembly()));
 
@@ -50,7 +52,7 @@ namespace TimeKeeper
               Component.For<IEventAggregator>().ImplementedBy<EventAggregator>().LifeStyle.Singleton,
               Component.For<IWindowManager>().ImplementedBy<WindowManager>().LifeStyle.Singleton,
               Component.For<ISessionFactory>().Instance(sessionFactory).LifeStyle.Singleton,
-              Component.For<ISession>().UsingFactoryMethod(() => sessionFactory.OpenSession()).LifeStyle.Transient,
+              Component.For<ISession>().UsingFactoryMethod(() => sessionFactory.WithOptions().Interceptor(new CustomInterceptor()).OpenSession()).LifeStyle.Transient,
               Component.For<IStatelessSession>().UsingFactoryMethod(() => sessionFactory.OpenStatelessSession()).LifeStyle.Transient);
 
 
@@ -71,7 +73,7 @@ namespace TimeKeeper
 
             // Every type whose name ends in "ViewModel" is transient; any instance implementing
             // IHandle is subscribed to the aggregator as it is created.
-            _container.Register(AllTypes.FromThisAssembly().Where(x => x.FullName!=null && x.FullName.EndsWith("ViewModel"))
+            _container.Register(Classes.FromThisAssembly().Where(x => x.FullName!=null && x.FullName.EndsWith("ViewModel"))
                                     .Configure(f => f.LifeStyle.Transient
                                                         .OnCreate((kernel, thisType) =>
                                                                       {

@@ -69,23 +69,20 @@ namespace TimeKeeper.Infrastructure
         /// Called during loading; returns a proxy with its identifier already set so NHibernate
         /// hydrates the proxy instead.
         /// </summary>
-        public override object Instantiate(string clazz, EntityMode entityMode, object id)
+        public override object Instantiate(string clazz, object id)
         {
-            if (entityMode == EntityMode.Poco)
-            {
-                // Returns null rather than throwing when the name cannot be resolved, so the
-                // default instantiation is used.
-                Type tp = System.Type.GetType(clazz, false);
+            // Returns null rather than throwing when the name cannot be resolved, so the
+            // default instantiation is used.
+            Type tp = System.Type.GetType(clazz, false);
 
-                if (tp != null)
-                {
-                    object result = CreateProxy(tp);
-                    _session.SessionFactory.GetClassMetadata(clazz).SetIdentifier(result, id, entityMode);
-                    return result;
-                }
+            if (tp != null)
+            {
+                object result = CreateProxy(tp);
+                _session.SessionFactory.GetClassMetadata(clazz).SetIdentifier(result, id);
+                return result;
             }
 
-            return base.Instantiate(clazz, entityMode, id);
+            return base.Instantiate(clazz, id);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using Caliburn.Micro;
 using TimeKeeper.Events;
-using TimeKeeper.Models;
 using TimeKeeper.ViewModels;
 
 namespace TimeKeeper.Views

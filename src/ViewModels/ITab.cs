@@ -1,0 +1,11 @@
+using Caliburn.Micro;
+
+namespace TimeKeeper.ViewModels
+{
+    /// <summary>
+    /// A screen the shell shows as one of its tabs.
+    /// </summary>
+    public interface ITab : IScreen
+    {
+    }
+}
