@@ -72,8 +72,10 @@ namespace TimeKeeper
             }
 
             // Every type whose name ends in "ViewModel" is transient; any instance implementing
-            // IHandle is subscribed to the aggregator as it is created.
+            // IHandle is subscribed to the aggregator as it is created. Each resolves as itself and
+            // through the interfaces it has that derive from IScreen, so a tab also as ITab.
             _container.Register(Classes.FromThisAssembly().Where(x => x.FullName!=null && x.FullName.EndsWith("ViewModel"))
+                                    .WithServiceSelf().WithServiceFromInterface(typeof(IScreen))
                                     .Configure(f => f.LifeStyle.Transient
                                                         .OnCreate((kernel, thisType) =>
                                                                       {

@@ -10,6 +10,9 @@ namespace TimeKeeper.Views
     /// </summary>
     public partial class ProjectTimesView
     {
-
+        public ProjectTimesView()
+        {
+            InitializeComponent();
+        }
     }
 }

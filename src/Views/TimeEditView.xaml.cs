@@ -12,5 +12,9 @@ namespace TimeKeeper.Views
     /// </summary>
     public partial class TimeEditView
     {
+        public TimeEditView()
+        {
+            InitializeComponent();
+        }
     }
 }
