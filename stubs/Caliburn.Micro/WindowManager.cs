@@ -1,5 +1,7 @@
-// Stand-in for Caliburn.Micro 1.x's WindowManager, written from TimeKeeper's callers.
-using System;
+// Stand-in for Caliburn.Micro 1.x's WindowManager, written from TimeKeeper's callers: shows a
+// model's located view in a window, titled by the model's DisplayName.
+using System.Windows;
+using System.Windows.Data;
 
 namespace Caliburn.Micro
 {
@@ -7,12 +9,22 @@ namespace Caliburn.Micro
     {
         public bool? ShowDialog(object rootModel)
         {
-            throw new NotImplementedException();
+            return CreateWindow(rootModel).ShowDialog();
         }
 
         public void ShowWindow(object rootModel)
         {
-            throw new NotImplementedException();
+            CreateWindow(rootModel).Show();
+        }
+
+        /// <summary>A view that is not a Window goes into a new one sized to its content.</summary>
+        private static Window CreateWindow(object rootModel)
+        {
+            var view = ViewLocator.LocateForModel(rootModel);
+            var window = view as Window ?? new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight };
+            ViewModelBinder.Bind(rootModel, window);
+            window.SetBinding(Window.TitleProperty, new Binding("DisplayName"));
+            return window;
         }
     }
 }
