@@ -52,5 +52,18 @@ namespace TimeKeeper.Tests
             _app.OpenSession().QueryInTransaction<ProjectTime>(q => Assert.Equal(0, q.Count()));
             _app.OpenSession().QueryInTransaction<Project>(q => Assert.Equal(0, q.Count()));
         }
+
+        [Fact]
+        public void ThrowingActionCommitsNothing()
+        {
+            Assert.Throws<InvalidOperationException>(() => _app.OpenSession().DoInTransaction(s =>
+            {
+                s.Save(new Project { Name = "Alpha", Description = "first" });
+                s.Flush();
+                throw new InvalidOperationException();
+            }));
+
+            _app.OpenSession().QueryInTransaction<Project>(q => Assert.Equal(0, q.Count()));
+        }
     }
 }
