@@ -112,6 +112,11 @@ namespace TimeKeeper.Tests
             return project.Id;
         }
 
+        public void AddTime(int projectId, float time)
+        {
+            OpenSession().DoInTransaction(s => s.Save(new ProjectTime { Time = time, Date = DateTime.Today, Project = s.Get<Project>(projectId) }));
+        }
+
         public bool? ShowDialog(object rootModel)
         {
             return User(rootModel);

@@ -19,11 +19,10 @@ namespace TimeKeeper.Tests
 
         private int SaveProjectWithTwoEntries()
         {
-            var project = new Project { Name = "Alpha", Description = "first" };
-            _app.OpenSession().DoInTransaction(s => s.Save(project));
-            foreach (var time in new[] { 1.5f, 2f })
-                _app.OpenSession().DoInTransaction(s => s.Save(new ProjectTime { Time = time, Date = DateTime.Today, Project = project }));
-            return project.Id;
+            var id = _app.AddProject("Alpha");
+            _app.AddTime(id, 1.5f);
+            _app.AddTime(id, 2f);
+            return id;
         }
 
         [Fact]

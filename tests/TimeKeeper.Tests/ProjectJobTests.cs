@@ -81,7 +81,7 @@ namespace TimeKeeper.Tests
         {
             _app.AddProject("Alpha");
             var betaId = _app.AddProject("Beta");
-            _app.OpenSession().DoInTransaction(s => s.Save(new ProjectTime { Time = 1, Date = DateTime.Today, Project = s.Get<Project>(betaId) }));
+            _app.AddTime(betaId, 1);
             var shell = _app.Shell();
             var times = (ProjectTimesViewModel)shell.Items.Single();
 
@@ -128,7 +128,7 @@ namespace TimeKeeper.Tests
         {
             var alphaId = _app.AddProject("Alpha");
             var betaId = _app.AddProject("Beta");
-            _app.OpenSession().DoInTransaction(s => s.Save(new ProjectTime { Time = 1, Date = DateTime.Today, Project = s.Get<Project>(alphaId) }));
+            _app.AddTime(alphaId, 1);
             var shell = _app.Shell();
             var times = (ProjectTimesViewModel)shell.Items.Single();
 
