@@ -77,10 +77,10 @@ namespace TimeKeeper
             _container.Register(Classes.FromThisAssembly().Where(x => x.FullName!=null && x.FullName.EndsWith("ViewModel"))
                                     .WithServiceSelf().WithServiceFromInterface(typeof(IScreen))
                                     .Configure(f => f.LifeStyle.Transient
-                                                        .OnCreate((kernel, thisType) =>
+                                                        .OnCreate((kernel, instance) =>
                                                                       {
-                                                                          if (thisType is IHandle)
-                                                                              kernel.Resolve<IEventAggregator>().Subscribe(thisType);
+                                                                          if (instance is IHandle)
+                                                                              kernel.Resolve<IEventAggregator>().Subscribe(instance);
                                                                       })));
             //Registre typed factories
             foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(x => x.FullName != null && x.FullName.EndsWith("ViewModel")))

@@ -20,16 +20,16 @@ namespace TimeKeeper.Infrastructure
         /// </summary>
         public static object CreateProxy(Type type)
         {
-            var interceptors = new List<Type> { typeof(INotifyPropertyChanged) };
+            var interfaces = new List<Type> { typeof(INotifyPropertyChanged) };
 
             object result = null;
-            // if interceptors are defined, use the interceptors 
+            // if interfaces are defined, proxy them with the interceptor
             //  otherwise return a new instance
-            if (interceptors.Count > 0 && !type.IsSealed)
+            if (interfaces.Count > 0 && !type.IsSealed)
             {
                 result = ProxyGenerator.CreateClassProxy(
                     type,
-                    interceptors.ToArray(),
+                    interfaces.ToArray(),
                     new PropertyChangedInterceptor()
                         );
             }
@@ -73,11 +73,11 @@ namespace TimeKeeper.Infrastructure
         {
             // Returns null rather than throwing when the name cannot be resolved, so the
             // default instantiation is used.
-            Type tp = System.Type.GetType(clazz, false);
+            Type type = System.Type.GetType(clazz, false);
 
-            if (tp != null)
+            if (type != null)
             {
-                object result = CreateProxy(tp);
+                object result = CreateProxy(type);
                 _session.SessionFactory.GetClassMetadata(clazz).SetIdentifier(result, id);
                 return result;
             }

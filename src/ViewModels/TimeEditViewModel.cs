@@ -109,9 +109,9 @@ namespace TimeKeeper.ViewModels
 
 		public void Ok()
 		{
-			_session.DoInTransaction(q =>
+			_session.DoInTransaction(session =>
 			{
-				q.Save(_timeOnProject);
+				session.Save(_timeOnProject);
 			});
 			// Save runs first so an added entry has its Id; Project must be set or this throws.
 			_eventAggregator.Publish(new ProjectTimeChanged(_timeOnProject.Id, _timeOnProject.Project.Id, _changeType));
