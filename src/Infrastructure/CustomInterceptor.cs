@@ -44,8 +44,7 @@ namespace TimeKeeper.Infrastructure
         public static T CreateProxy<T>()
             where T : class, new()
         {
-            Type type = typeof(T);
-            return CreateProxy(type) as T;
+            return CreateProxy(typeof(T)) as T;
         }
 
         public override string GetEntityName(object entity)
